@@ -182,10 +182,10 @@ namespace WindowsFormsApplication1
                 // Designation 0 (GPIO) makes GP0 a plain GPIO pin, so send_data can drive the
                 // display's chip select by hand instead of the bridge toggling it on its own.
                 gpioPinDes[0] = GPIO;
-                // The direction and preset values are both 0, so the code passes no pin as an
-                // output or starts any pin high.
+                // A clear direction bit makes a GPIO pin an output, so with both values 0 GP0 is an
+                // output that starts low.
                 UsbSpi.Settings.SetGpioConfig(MCP2210.DllConstants.CURRENT_SETTINGS_ONLY, gpioPinDes,
-                                              0, // No GPIO pins are configured as outputs
+                                              0, // All GPIO pins are configured as outputs
                                               0); // No GPIO pins are preset to logic high
                 UsbSpi.Settings.SetSpiMode(MCP2210.DllConstants.CURRENT_SETTINGS_ONLY, SPI_MODE_1);
             }
